@@ -518,7 +518,7 @@ namespace Tools.Union
                     {//4000
                         local = Convert.ToInt32(curversion.v.ToLower().Replace(".", "").Replace("v", ""));
                     }
-                    VersionModel version = HttpRequestUtils.Instance.CheckUpdate("https://api.server.example/api/app/checkUpdate");
+                    VersionModel version = HttpRequestUtils.Instance.CheckUpdate(System.Configuration.ConfigurationManager.AppSettings["CheckUpdateUrl"]);
                     if (null != version)
                     {
                         // Parsed the same way as the local version. Together with the check below,
@@ -665,7 +665,7 @@ namespace Tools.Union
                 // The handler is attached to each new instance.
                 if (clientSocket == null || !clientSocket.Connected)
                 {
-                    clientSocket = new SocketClient("203.0.113.10", 9000);
+                    clientSocket = new SocketClient(System.Configuration.ConfigurationManager.AppSettings["SocketHost"], int.Parse(System.Configuration.ConfigurationManager.AppSettings["SocketPort"]));
                     clientSocket.OnReciveMessage += new SocketClient.ReceiveEvent(ClientSocket_OnReciveMessage);
                 }
             }));
