@@ -65,8 +65,11 @@ namespace Tools.Union.Utitls
                 }
                 catch (Exception e)
                 {
-                    log.Error(e, "接收消息失败");
-                    socket.Close();
+                    if (!closed)
+                    {
+                        log.Error(e, "接收消息失败");
+                        socket.Close();
+                    }
                 }
                 if (closed)
                 {

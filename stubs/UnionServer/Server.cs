@@ -463,8 +463,7 @@ namespace UnionServer
                 return Result(4003, "该询货已回复或不存在");
             }
             if (!int.TryParse(field("num"), out num) || num < 0 || num > item.consultNum
-                || !(decimal.TryParse(field("supplyPrice"), NumberStyles.Number, CultureInfo.InvariantCulture, out price)
-                     || decimal.TryParse(field("supplyPrice"), out price)))
+                || !decimal.TryParse(field("supplyPrice"), out price))
             {
                 return Result(4003, "供货数量或价格不正确");
             }
