@@ -31,6 +31,11 @@ namespace Tools.Union.Pages
         public int tabIndex { get; set; } = 1;
 
         /// <summary>
+        /// 当前列表是否为显示全部，翻页时沿用
+        /// </summary>
+        private bool pageShowAll = true;
+
+        /// <summary>
         /// 构造函数
         /// </summary>
         public ConsultPage(MainWindow w)
@@ -75,6 +80,7 @@ namespace Tools.Union.Pages
             eventArg.RoutedEvent = UIElement.MouseWheelEvent;
             eventArg.Source = sender;
             dgvList.RaiseEvent(eventArg);
+            e.Handled = true;
         }
 
         /// <summary>
@@ -86,9 +92,8 @@ namespace Tools.Union.Pages
             // ignored to avoid a reload loop.
             if (!e.NewPage.Equals(e.OldPage))
             {
-                // Page changes always use the filtered query, even when the current rows came from
-                // "显示全部".
-                this.LoadData(false, e.NewPage);
+                // Page changes keep the query of the rows being paged: "显示全部" or the filters.
+                this.LoadData(this.pageShowAll, e.NewPage);
             }
         }
 
@@ -204,6 +209,7 @@ namespace Tools.Union.Pages
         public void LoadData(bool showAll = true, int pageIndex = 1)
         {
             SetLoading(true);
+            this.pageShowAll = showAll;
 
             // The filter texts are read on the UI thread before the worker starts, because
             // TextBox.Text cannot be read from the loader thread.
@@ -330,6 +336,11 @@ namespace Tools.Union.Pages
 
                             if (block.Text.Equals("有货"))
                             {
+                                if (item.supplyNum == null || item.supplyPrice == null)
+                                {
+                                    ToastShow("请填写供货数量和供货价格");
+                                    return;
+                                }
                                 // 供货数不能大于询货数
                                 if (item.supplyNum.Value > item.consultNum)
                                 {
@@ -338,21 +349,17 @@ namespace Tools.Union.Pages
                                 }
 
                                 this.SetLoading(true);
-                                // An empty supplyNum or supplyPrice makes .Value throw; the catch
-                                // below then drops the click with no message and the overlay stays
-                                // visible.
                                 if (ApiFactory.service.consultReply(AppGlobal.userToken, item.itemId, item.supplyNum.Value, item.supplyPrice.Value))
                                 {
                                     ToastShow("操作成功");
-                                    // 刷新数据
+                                    // 刷新数据; LoadData hides the overlay once the rows are back
                                     this.LoadData(false, 1);
                                 }
                                 else
                                 {
                                     ToastShow("操作失败");
+                                    SetLoading(false);
                                 }
-
-                                SetLoading(false);
                             }
                             else if (block.Text.Equals("无货"))
                             {
@@ -372,9 +379,8 @@ namespace Tools.Union.Pages
                                     else
                                     {
                                         ToastShow("操作失败");
+                                        this.SetLoading(false);
                                     }
-
-                                    this.SetLoading(false);
                                 });
                                 fm.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                                 // Owner must be set for CenterOwner to place the dialog over the
@@ -389,6 +395,8 @@ namespace Tools.Union.Pages
             }
             catch (Exception)
             {
+                ToastShow("操作失败");
+                SetLoading(false);
             }
         }
 
