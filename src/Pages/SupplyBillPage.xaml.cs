@@ -28,6 +28,9 @@ namespace Tools.Union.Pages
 
         public bool TodaySupplyStatus { get; set; }
 
+        // 当前列表是否为显示全部，翻页时沿用
+        private bool pageShowAll = true;
+
         public bool isInitialized = false;    // 控件初始化状态
 
         // 当前已选择的要兑付的id(切换tab，测兑付后清空)
@@ -75,6 +78,7 @@ namespace Tools.Union.Pages
             eventArg.Source = sender;
 
             this.dgvList.RaiseEvent(eventArg);
+            e.Handled = true;
         }
 
         /// <summary>
@@ -85,10 +89,10 @@ namespace Tools.Union.Pages
         private void PagerControl_OnPagesChanged(object sender, PagesChangedArgs e)
         {
             // The pager can raise this event without the page changing, and a reload is skipped in
-            // that case.
+            // that case. The new page keeps the query of the rows being paged.
             if (!e.NewPage.Equals(e.OldPage))
             {
-                this.LoadData(false, e.NewPage);
+                this.LoadData(this.pageShowAll, e.NewPage);
             }
         }
 
@@ -133,6 +137,7 @@ namespace Tools.Union.Pages
         private void LoadData(bool showAll = true, int pageIndex = 1)
         {
             this.SetLoading(true);
+            this.pageShowAll = showAll;
             // The filter controls belong to the UI thread and cannot be read from the worker
             // thread below, so their values are copied into locals first and the request runs on
             // its own thread.
@@ -189,13 +194,14 @@ namespace Tools.Union.Pages
                         }
 
                         // 如果已选中的要兑付的ID被选中了，把选中状态重置为选中状态，避免翻页，查询后恢复
-                        model.list.ForEach(v =>
+                        // The ids are changed by the UI thread, so they are read there too.
+                        this.Dispatcher.Invoke(new Action(() => model.list.ForEach(v =>
                         {
                             if (this.CurrentCheckedBillIds.Contains(v.billId))
                             {
                                 v.isSelected = true;
                             }
-                        });
+                        })));
                             
 
                         // The reset and select-all handlers work on this list, so it must be the
@@ -440,9 +446,8 @@ namespace Tools.Union.Pages
                 if (ApiFactory.service.supplyConfirm(AppGlobal.userToken, data["billId"].ToString(),
                                                      int.Parse(data["num"].ToString())))
                 {
-                    this.SetLoading(false);
                     // After a successful confirm the list goes back to page 1 with the filters
-                    // kept.
+                    // kept; LoadData hides the overlay once the rows are back.
                     this.LoadData(false, 1);
                 }
                 else
@@ -499,8 +504,8 @@ namespace Tools.Union.Pages
                     else
                     {
                         this.ToastShow("全部接单失败,接口异常，请联系服务端人员");
+                        this.SetLoading(false);
                     }
-                    this.SetLoading(false);
                 })
                 { IsBackground = true }.Start();
             };
@@ -543,8 +548,8 @@ namespace Tools.Union.Pages
                         else
                         {
                             this.ToastShow("批量接单失败,接口异常，请联系服务端人员");
+                            this.SetLoading(false);
                         }
-                        this.SetLoading(false);
                     })
                     { IsBackground = true }.Start();
                 };
@@ -590,8 +595,8 @@ namespace Tools.Union.Pages
                         else
                         {
                             this.ToastShow("批量开单失败,接口异常，请联系服务端人员");
+                            this.SetLoading(false);
                         }
-                        this.SetLoading(false);
                     })
                     { IsBackground = true }.Start();
                 };
@@ -630,8 +635,8 @@ namespace Tools.Union.Pages
                     else
                     {
                         this.ToastShow("全部开单失败,接口异常，请联系服务端人员");
+                        this.SetLoading(false);
                     }
-                    this.SetLoading(false);
                 })
                 { IsBackground = true }.Start();
             };
@@ -658,8 +663,8 @@ namespace Tools.Union.Pages
                 else
                 {
                     this.ToastShow("开单失败,接口异常，请联系服务端人员");
+                    this.SetLoading(false);
                 }
-                this.SetLoading(false);
             })
             { IsBackground = true }.Start();
         }
