@@ -510,20 +510,20 @@ namespace Tools.Union
                 try
                 {
                     VersionModel curversion = Common.GetCurrentClientVersion();
-                    // Fallback used when no local version can be read. Any server version that
-                    // parses to more than 4 then counts as newer.
-                    int local = 4;
+                    // Fallback used when no local version can be read. Any server version above
+                    // 4.0 then counts as newer. Versions compare segment by segment.
+                    Version local = new Version(4, 0);
                     bool hasNewVersion = false;
                     if (null != curversion)
-                    {//4000
-                        local = Convert.ToInt32(curversion.v.ToLower().Replace(".", "").Replace("v", ""));
+                    {//4.0.0.0
+                        local = new Version(curversion.v.ToLower().Replace("v", ""));
                     }
                     VersionModel version = HttpRequestUtils.Instance.CheckUpdate(System.Configuration.ConfigurationManager.AppSettings["CheckUpdateUrl"]);
                     if (null != version)
                     {
                         // Parsed the same way as the local version. Together with the check below,
                         // only a strictly larger number triggers the update prompt.
-                        int ver = Convert.ToInt32(version.v.ToLower().Replace(".", "").Replace("v", ""));
+                        Version ver = new Version(version.v.ToLower().Replace("v", ""));
                         if (ver > local)
                         {
                             hasNewVersion = true;
@@ -870,6 +870,8 @@ namespace Tools.Union
                     clientSocket = null;
                 }
                 this.StopNotityIconFlicker();
+                // Releases the tray icon, which the killed process would leave behind.
+                this.Dispose();
             }
             catch (Exception)
             {
