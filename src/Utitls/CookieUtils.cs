@@ -23,7 +23,8 @@ namespace Tools.Union.Utitls
                 cef_cookie.Domain = cookie.Domain;
                 cef_cookie.Name = cookie.Name;
                 cef_cookie.Value = cookie.Value;
-                cef_cookie.Expires = cookie.Expires;
+                // A session cookie has no expiry (DateTime.MinValue) and stays one.
+                cef_cookie.Expires = cookie.Expires == DateTime.MinValue ? (DateTime?)null : cookie.Expires;
                 // The path is always "/", so the cookie is sent for every path on the host,
                 // whatever path the source cookie had.
                 cef_cookie.Path = "/";
@@ -44,7 +45,7 @@ namespace Tools.Union.Utitls
             cef_cookie.Domain = myUri.Host;
             cef_cookie.Name = cookie.Name;
             cef_cookie.Value = cookie.Value;
-            cef_cookie.Expires = cookie.Expires;
+            cef_cookie.Expires = cookie.Expires == DateTime.MinValue ? (DateTime?)null : cookie.Expires;
             cef_cookie.Path = "/";
             var r = Cef.GetGlobalCookieManager().SetCookieAsync(url, cef_cookie);
             while (!r.IsCompleted) ;
