@@ -281,7 +281,7 @@ namespace Tools.Union
                         pictureBox.Source = imageSourceHomeHigh;
                         if (pages.FindIndex(r => r.key.Equals(pictureBox.Name)) < 0)
                         {
-                            page = new HemoPage(this);
+                            page = new HomePage(this);
                             pages.Add(new FramePageModel { key = pictureBox.Name, page = page });
                         }
                         else
@@ -833,7 +833,7 @@ namespace Tools.Union
             {
                 if (!configModel.disableAlert)
                 {
-                    MessageNotifyWindow.AnimalShow(this, data);
+                    MessageNotifyWindow.AnimateShow(this, data);
                 }
             }
             //任务栏图标闪动

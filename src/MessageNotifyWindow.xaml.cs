@@ -30,7 +30,7 @@ namespace Tools.Union
             this.Closed += (s, e) => timer.Stop();
         }
 
-        public static void AnimalShow(MainWindow main, ResponseResultData data)
+        public static void AnimateShow(MainWindow main, ResponseResultData data)
         {
             var window = new MessageNotifyWindow(main, data);
             window.Show();

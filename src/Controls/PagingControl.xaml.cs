@@ -12,9 +12,9 @@ namespace Tools.Union.Controls
         private int currentPage = 1;
 
         /// <summary>
-        /// 总页数，由 CalculatePageTote 计算
+        /// 总页数，由 CalculatePageTotal 计算
         /// </summary>
-        private int pageTote = 1;
+        private int pageTotal = 1;
 
         public event EventHandler<PagesChangedArgs> OnPagesChanged;
 
@@ -26,7 +26,7 @@ namespace Tools.Union.Controls
         /// <summary>
         /// 总条数
         /// </summary>
-        public int DataTote { get; set; }
+        public int DataTotal { get; set; }
 
         /// <summary>
         /// 当前页，设置时触发 OnPagesChanged
@@ -52,15 +52,15 @@ namespace Tools.Union.Controls
         /// <summary>
         /// 根据总条数和每页条数计算总页数（至少1页）
         /// </summary>
-        public void CalculatePageTote()
+        public void CalculatePageTotal()
         {
-            pageTote = PageSize > 0 ? Math.Max(1, (DataTote + PageSize - 1) / PageSize) : 1;
+            pageTotal = PageSize > 0 ? Math.Max(1, (DataTotal + PageSize - 1) / PageSize) : 1;
             ShowPageInfo();
         }
 
         private void ShowPageInfo()
         {
-            lbPageInfo.Content = string.Format("第 {0}/{1} 页 共 {2} 条", currentPage, pageTote, DataTote);
+            lbPageInfo.Content = string.Format("第 {0}/{1} 页 共 {2} 条", currentPage, pageTotal, DataTotal);
         }
 
         private void btnPrev_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -73,7 +73,7 @@ namespace Tools.Union.Controls
 
         private void btnNext_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            if (currentPage < pageTote)
+            if (currentPage < pageTotal)
             {
                 CurrentPage = currentPage + 1;
             }

@@ -251,7 +251,7 @@ namespace Tools.Union.Pages
                             // 设置当前页的总条数
                             pagerControl.PageSize = model.page.pageSize;
                             // 设置总条数
-                            pagerControl.DataTote = model.page.totalRecords;
+                            pagerControl.DataTotal = model.page.totalRecords;
                             // 设置当前页
                             pagerControl.CurrentPage = model.page.pageIndex;
                         }));
@@ -262,7 +262,7 @@ namespace Tools.Union.Pages
                             // Page totals are recalculated only for a first-page result the caller
                             // asked for, e.g. a tab switch or search; moving to page 3 keeps the
                             // existing page count.
-                            this.Dispatcher.Invoke(new Action(pagerControl.CalculatePageTote));
+                            this.Dispatcher.Invoke(new Action(pagerControl.CalculatePageTotal));
                         }
 
                         if (model.list.Count == 0)
@@ -281,7 +281,7 @@ namespace Tools.Union.Pages
                         // 添加默认空
                         model.list.Add(nullModel);
                         // 计算分页数量，UI线程访问
-                        this.Dispatcher.Invoke(new Action(pagerControl.CalculatePageTote));
+                        this.Dispatcher.Invoke(new Action(pagerControl.CalculatePageTotal));
                     }
 
                     // UI线程改变list值

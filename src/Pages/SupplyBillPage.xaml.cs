@@ -168,7 +168,7 @@ namespace Tools.Union.Pages
                             {
                                 // 分页绑定
                                 this.pagerControl.PageSize = model.page.pageSize;
-                                this.pagerControl.DataTote = model.page.totalRecords;
+                                this.pagerControl.DataTotal = model.page.totalRecords;
                                 this.pagerControl.CurrentPage = model.page.pageIndex;
                             }));
                             
@@ -177,7 +177,7 @@ namespace Tools.Union.Pages
                             {
                                 this.Dispatcher.Invoke(new Action(() =>
                                 {
-                                    this.pagerControl.CalculatePageTote();
+                                    this.pagerControl.CalculatePageTotal();
                                 }));
                             }
                             
@@ -189,7 +189,7 @@ namespace Tools.Union.Pages
                             model.list = new List<SupplyListModel.Item>();
                             this.Dispatcher.Invoke(new Action(() =>
                             {
-                                this.pagerControl.CalculatePageTote();
+                                this.pagerControl.CalculatePageTotal();
                             }));
                         }
 
@@ -218,10 +218,10 @@ namespace Tools.Union.Pages
         }
 
         /// <summary>
-        /// Restes the items source.
+        /// Resets the items source.
         /// </summary>
         /// <param name="ItemsSource">Items source.</param>
-        private void RerestItemsSource(List<SupplyListModel.Item> ItemsSource)
+        private void ResetItemsSource(List<SupplyListModel.Item> ItemsSource)
         {
             // List<T> raises no change notifications, so a new list instance is bound to make the
             // DataGrid re-read the isSelected flags changed in place.
@@ -259,12 +259,12 @@ namespace Tools.Union.Pages
             {
                 return;
             }
-            var chlidWrapPanel = label.Parent as WrapPanel;
-            if (chlidWrapPanel == null)
+            var childWrapPanel = label.Parent as WrapPanel;
+            if (childWrapPanel == null)
             {
                 return;
             }
-            var wrapPanel = chlidWrapPanel.Parent as WrapPanel;
+            var wrapPanel = childWrapPanel.Parent as WrapPanel;
             if (wrapPanel == null)
             {
                 return;
@@ -291,9 +291,9 @@ namespace Tools.Union.Pages
             }
             
             // 选中
-            chlidWrapPanel.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#ffffff"));
+            childWrapPanel.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#ffffff"));
             label.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#000000"));
-            foreach (var item3 in chlidWrapPanel.Children)
+            foreach (var item3 in childWrapPanel.Children)
             {
                 var chk2 = item3 as CheckBox;
                 if (chk2 != null)
@@ -689,7 +689,7 @@ namespace Tools.Union.Pages
 
             });
 
-            this.RerestItemsSource(this.CurrentPageItemsSource);
+            this.ResetItemsSource(this.CurrentPageItemsSource);
             
 
         }
@@ -715,7 +715,7 @@ namespace Tools.Union.Pages
 
             });
 
-            this.RerestItemsSource(this.CurrentPageItemsSource);
+            this.ResetItemsSource(this.CurrentPageItemsSource);
         }
 
         /// <summary>
@@ -742,7 +742,7 @@ namespace Tools.Union.Pages
                 }
             });
 
-            this.RerestItemsSource(this.CurrentPageItemsSource);
+            this.ResetItemsSource(this.CurrentPageItemsSource);
         }
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace Tools.Union.Tests
         [Fact]
         public void HomeCounts_FollowNewPendingInquiriesAndBills()
         {
-            // the two queries of HemoPage.LoadData
+            // the two queries of HomePage.LoadData
             int consults = ApiFactory.service.todayConsult(Token, 1, 1, "", "", "", "", "").page.totalRecords;
             int bills = ApiFactory.service.supplyList(Token, false, 1, 1, "", "", "", "", "", 0).page.totalRecords;
             standIn.Server.Command("consult J3询货 2");

@@ -7,9 +7,9 @@ using Tools.Union.Models;
 namespace Tools.Union.Pages
 {
     /// <summary>
-    /// HemoPage.xaml 的交互逻辑
+    /// HomePage.xaml 的交互逻辑
     /// </summary>
-    public partial class HemoPage : Page
+    public partial class HomePage : Page
     {
         /// <summary>
         /// 页面是否初始化
@@ -24,7 +24,7 @@ namespace Tools.Union.Pages
         /// <summary>
         /// 构造函数
         /// </summary>
-        public HemoPage(MainWindow w)
+        public HomePage(MainWindow w)
         {
             InitializeComponent();
             this.mainWindow = w;
