@@ -261,7 +261,7 @@ namespace Tools.Union
                 if (c is Image)
                 {
                     Image pictureBox = c as Image;
-                    var page = null as object;
+                    object page = null;
                     if (pictureBox.Name.Equals("picSupply"))
                     {
                         pictureBox.Source = imageSourceSupplyHigh;
@@ -779,7 +779,7 @@ namespace Tools.Union
             var defaultBackgroundColor = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#4c4948"));
             var defaultFontForeColor = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#ffffff"));
             var notificationColor = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FFFF3A00"));
-            var page = null as object;
+            object page = null;
             switch (data.notificationType)
             {
                 case "CONSULT_CREATE":

@@ -540,7 +540,7 @@ namespace Tools.Union.Pages
                     {
                         // The ids are sent as a JSON array string, for example ["A1","B2"] for two
                         // selected bills.
-                        if (ApiFactory.service.supplyBatchConfirm(AppGlobal.userToken, JsonConvert.SerializeObject(this.CurrentCheckedBillIds).ToString()))
+                        if (ApiFactory.service.supplyBatchConfirm(AppGlobal.userToken, JsonConvert.SerializeObject(this.CurrentCheckedBillIds)))
                         {
                             this.ToastShow("批量接单成功");
                             this.LoadData(false);
@@ -576,7 +576,7 @@ namespace Tools.Union.Pages
                     this.SetLoading(true);
                     new Thread(() =>
                     {
-                        if (ApiFactory.service.supplyBatchBilled(AppGlobal.userToken, JsonConvert.SerializeObject(this.CurrentCheckedBillIds).ToString()))
+                        if (ApiFactory.service.supplyBatchBilled(AppGlobal.userToken, JsonConvert.SerializeObject(this.CurrentCheckedBillIds)))
                         {
                             this.ToastShow("批量开单成功");
                             this.LoadData(false);

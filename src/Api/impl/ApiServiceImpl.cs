@@ -24,27 +24,27 @@ namespace Tools.Union.Api.impl
             dic["pageIndex"] = pageIndex.ToString();
             if (!string.IsNullOrEmpty(goodsName))
             {
-                dic["goodsName"] = goodsName.ToString();
+                dic["goodsName"] = goodsName;
             }
 
             if (!string.IsNullOrEmpty(bn))
             {
-                dic["bn"] = bn.ToString();
+                dic["bn"] = bn;
             }
 
             if (!string.IsNullOrEmpty(brandName))
             {
-                dic["brandName"] = brandName.ToString();
+                dic["brandName"] = brandName;
             }
 
             if (!string.IsNullOrEmpty(standard))
             {
-                dic["standard"] = standard.ToString();
+                dic["standard"] = standard;
             }
 
             if (!string.IsNullOrEmpty(consultBillId))
             {
-                dic["consultBillId"] = consultBillId.ToString();
+                dic["consultBillId"] = consultBillId;
             }
 
             // Token goes last; dictionary order has no meaning to the call.
@@ -90,7 +90,7 @@ namespace Tools.Union.Api.impl
                                         // No stock means nothing to supply, so quantity and price
                                         // are reset to 0.
                                         item.supplyNum = 0;
-                                        item.supplyPrice = new decimal();
+                                        item.supplyPrice = 0;
                                         break;
 
                                     case 4:
@@ -103,7 +103,7 @@ namespace Tools.Union.Api.impl
                             // after 无货 zeroes it.
                             if (item.fixedPrice != null)
                             {
-                                if (item.fixedPrice.Value > new decimal(0))
+                                if (item.fixedPrice.Value > 0)
                                 {
                                     item.supplyPrice = item.fixedPrice;
                                 }
@@ -162,27 +162,27 @@ namespace Tools.Union.Api.impl
             dic["pageIndex"] = pageIndex.ToString();
             if (!string.IsNullOrEmpty(goodsName))
             {
-                dic["goodsName"] = goodsName.ToString();
+                dic["goodsName"] = goodsName;
             }
 
             if (!string.IsNullOrEmpty(brandName))
             {
-                dic["brandName"] = brandName.ToString();
+                dic["brandName"] = brandName;
             }
 
             if (!string.IsNullOrEmpty(standard))
             {
-                dic["standard"] = standard.ToString();
+                dic["standard"] = standard;
             }
 
             if (!string.IsNullOrEmpty(supplyBillId))
             {
-                dic["supplyBillId"] = supplyBillId.ToString();
+                dic["supplyBillId"] = supplyBillId;
             }
 
             if (!string.IsNullOrEmpty(orderId))
             {
-                dic["orderId"] = orderId.ToString();
+                dic["orderId"] = orderId;
             }
 
             if (supplyMode > 0)
