@@ -9,7 +9,7 @@ using Xunit;
 namespace Tools.Union.Tests
 {
     /// <summary>
-    /// Jobs J3 to J8 through ApiFactory.service, as the pages call it, against the stand-in.
+    /// The jobs of the list pages through ApiFactory.service, as the pages call it, against the stand-in.
     /// </summary>
     [Collection("stand-in")]
     public class ApiTests
@@ -42,8 +42,8 @@ namespace Tools.Union.Tests
             // the two queries of HomePage.LoadData
             int consults = ApiFactory.service.todayConsult(Token, 1, 1, "", "", "", "", "").page.totalRecords;
             int bills = ApiFactory.service.supplyList(Token, false, 1, 1, "", "", "", "", "", 0).page.totalRecords;
-            standIn.Server.Command("consult J3询货 2");
-            standIn.Server.Command("supply J3供应 2");
+            standIn.Server.Command("consult 首页询货 2");
+            standIn.Server.Command("supply 首页供应 2");
             Assert.Equal(consults + 1, ApiFactory.service.todayConsult(Token, 1, 1, "", "", "", "", "").page.totalRecords);
             Assert.Equal(bills + 1, ApiFactory.service.supplyList(Token, false, 1, 1, "", "", "", "", "", 0).page.totalRecords);
         }
@@ -70,10 +70,10 @@ namespace Tools.Union.Tests
             Assert.Equal(2, ApiFactory.service.todayConsult(Token, 4, 1, consultBillId: "XH20000").list.Count);
             for (int n = 0; n < 11; n++)
             {
-                standIn.Server.Command("consult J4分页 1");
+                standIn.Server.Command("consult 询货分页 1");
             }
-            var first = ApiFactory.service.todayConsult(Token, 1, 1, "J4分页");
-            var second = ApiFactory.service.todayConsult(Token, 1, 2, "J4分页");
+            var first = ApiFactory.service.todayConsult(Token, 1, 1, "询货分页");
+            var second = ApiFactory.service.todayConsult(Token, 1, 2, "询货分页");
             Assert.Equal(new[] { 10, 11, 2 }, new[] { first.list.Count, first.page.totalRecords, first.page.totalPages });
             Assert.Single(second.list);
             Assert.Equal(2, second.page.pageIndex);
@@ -82,28 +82,28 @@ namespace Tools.Union.Tests
         [Fact]
         public void ConsultReply_AnswersWithStockPartlyOrNone()
         {
-            standIn.Server.Command("consult J5有货 5");
-            standIn.Server.Command("consult J5部分 5");
-            standIn.Server.Command("consult J5无货 5");
-            var item = Consult("J5有货", 1);
+            standIn.Server.Command("consult 回复有货 5");
+            standIn.Server.Command("consult 回复部分 5");
+            standIn.Server.Command("consult 回复无货 5");
+            var item = Consult("回复有货", 1);
             // a waiting item shows the inquired quantity as its supply quantity
             Assert.Equal(5, item.supplyNum);
             Assert.True(ApiFactory.service.consultReply(Token, item.itemId, 5, 12.5m));
-            Assert.True(ApiFactory.service.consultReply(Token, Consult("J5部分").itemId, 3, 10m));
-            Assert.True(ApiFactory.service.consultReply(Token, Consult("J5无货").itemId, 0, 0));
+            Assert.True(ApiFactory.service.consultReply(Token, Consult("回复部分").itemId, 3, 10m));
+            Assert.True(ApiFactory.service.consultReply(Token, Consult("回复无货").itemId, 0, 0));
 
-            var answered = Consult("J5有货", 2);
+            var answered = Consult("回复有货", 2);
             Assert.Equal(new object[] { "有货", 12.5m }, new object[] { answered.replyResultText, answered.supplyPrice });
-            Assert.Equal("部分有货", Consult("J5部分", 2).replyResultText);
-            var none = Consult("J5无货", 3);
+            Assert.Equal("部分有货", Consult("回复部分", 2).replyResultText);
+            var none = Consult("回复无货", 3);
             Assert.Equal(new object[] { "无货", 0, 0m }, new object[] { none.replyResultText, none.supplyNum, none.supplyPrice });
         }
 
         [Fact]
         public void ConsultReply_RefusesAnAnsweredItemOrTooMany()
         {
-            standIn.Server.Command("consult J5多 3");
-            var item = Consult("J5多");
+            standIn.Server.Command("consult 回复超量 3");
+            var item = Consult("回复超量");
             Assert.False(ApiFactory.service.consultReply(Token, item.itemId, 4, 1m));
             Assert.True(ApiFactory.service.consultReply(Token, item.itemId, 3, 1m));
             Assert.False(ApiFactory.service.consultReply(Token, item.itemId, 3, 1m));
@@ -154,10 +154,10 @@ namespace Tools.Union.Tests
         {
             for (int n = 0; n < 11; n++)
             {
-                standIn.Server.Command("supply J6分页 1");
+                standIn.Server.Command("supply 供应分页 1");
             }
-            var first = ApiFactory.service.supplyList(Token, true, 1, 1, "J6分页");
-            var second = ApiFactory.service.supplyList(Token, true, 1, 2, "J6分页");
+            var first = ApiFactory.service.supplyList(Token, true, 1, 1, "供应分页");
+            var second = ApiFactory.service.supplyList(Token, true, 1, 2, "供应分页");
             Assert.Equal(new[] { 10, 11, 2 }, new[] { first.list.Count, first.page.totalRecords, first.page.totalPages });
             Assert.Single(second.list);
         }
@@ -165,28 +165,28 @@ namespace Tools.Union.Tests
         [Fact]
         public void OneBill_TakenInFullOrPartNoStockAndBilled()
         {
-            standIn.Server.Command("supply J7全部 6");
-            standIn.Server.Command("supply J7部分 6");
-            standIn.Server.Command("supply J7无货 6");
-            Assert.True(ApiFactory.service.supplyConfirm(Token, Bill("J7全部").billId, 6));
-            Assert.True(ApiFactory.service.supplyConfirm(Token, Bill("J7部分").billId, 4));
-            Assert.True(ApiFactory.service.supplyConfirm(Token, Bill("J7无货").billId, 0));
-            Assert.Equal("全部供应", Bill("J7全部").billStatusText);
-            Assert.Equal(new object[] { "部分供应", 4 }, new object[] { Bill("J7部分").billStatusText, Bill("J7部分").supplyNum });
-            Assert.Equal("无法供应", Bill("J7无货").billStatusText);
+            standIn.Server.Command("supply 单条全部 6");
+            standIn.Server.Command("supply 单条部分 6");
+            standIn.Server.Command("supply 单条无货 6");
+            Assert.True(ApiFactory.service.supplyConfirm(Token, Bill("单条全部").billId, 6));
+            Assert.True(ApiFactory.service.supplyConfirm(Token, Bill("单条部分").billId, 4));
+            Assert.True(ApiFactory.service.supplyConfirm(Token, Bill("单条无货").billId, 0));
+            Assert.Equal("全部供应", Bill("单条全部").billStatusText);
+            Assert.Equal(new object[] { "部分供应", 4 }, new object[] { Bill("单条部分").billStatusText, Bill("单条部分").supplyNum });
+            Assert.Equal("无法供应", Bill("单条无货").billStatusText);
 
-            Assert.True(ApiFactory.service.supplyBill(Token, Bill("J7部分").billId));
-            Assert.Equal("已开单", Bill("J7部分").billedText);
+            Assert.True(ApiFactory.service.supplyBill(Token, Bill("单条部分").billId));
+            Assert.Equal("已开单", Bill("单条部分").billedText);
             // billed already, or never taken: refused
-            Assert.False(ApiFactory.service.supplyBill(Token, Bill("J7部分").billId));
-            Assert.False(ApiFactory.service.supplyBill(Token, Bill("J7无货").billId));
+            Assert.False(ApiFactory.service.supplyBill(Token, Bill("单条部分").billId));
+            Assert.False(ApiFactory.service.supplyBill(Token, Bill("单条无货").billId));
         }
 
         [Fact]
         public void OneBill_ConfirmRefusedWhenTooManyOrNotWaiting()
         {
-            standIn.Server.Command("supply J7拒绝 2");
-            string billId = Bill("J7拒绝").billId;
+            standIn.Server.Command("supply 单条拒绝 2");
+            string billId = Bill("单条拒绝").billId;
             Assert.False(ApiFactory.service.supplyConfirm(Token, billId, 3));
             Assert.True(ApiFactory.service.supplyConfirm(Token, billId, 2));
             Assert.False(ApiFactory.service.supplyConfirm(Token, billId, 2));
@@ -195,15 +195,15 @@ namespace Tools.Union.Tests
         [Fact]
         public void ManyBills_BatchThenAll()
         {
-            standIn.Server.Command("supply J8批量 3");
-            standIn.Server.Command("supply J8批量 3");
-            standIn.Server.Command("supply J8其余 3");
-            var ids = ApiFactory.service.supplyList(Token, true, 1, 1, "J8批量").list.Select(i => i.billId).ToList();
+            standIn.Server.Command("supply 批量选中 3");
+            standIn.Server.Command("supply 批量选中 3");
+            standIn.Server.Command("supply 批量其余 3");
+            var ids = ApiFactory.service.supplyList(Token, true, 1, 1, "批量选中").list.Select(i => i.billId).ToList();
             Assert.True(ApiFactory.service.supplyBatchConfirm(Token, JsonConvert.SerializeObject(ids)));
-            Assert.All(ApiFactory.service.supplyList(Token, true, 0, 1, "J8批量").list, i => Assert.Equal("全部供应", i.billStatusText));
-            Assert.Equal("等待确认", Bill("J8其余").billStatusText);
+            Assert.All(ApiFactory.service.supplyList(Token, true, 0, 1, "批量选中").list, i => Assert.Equal("全部供应", i.billStatusText));
+            Assert.Equal("等待确认", Bill("批量其余").billStatusText);
             Assert.True(ApiFactory.service.supplyBatchBilled(Token, JsonConvert.SerializeObject(ids)));
-            Assert.All(ApiFactory.service.supplyList(Token, true, 0, 1, "J8批量").list, i => Assert.True(i.billed));
+            Assert.All(ApiFactory.service.supplyList(Token, true, 0, 1, "批量选中").list, i => Assert.True(i.billed));
 
             Assert.True(ApiFactory.service.supplyAllSupply(Token));
             Assert.Empty(ApiFactory.service.supplyList(Token, false, 1).list);

@@ -9,7 +9,7 @@ using Xunit;
 namespace Tools.Union.Tests
 {
     /// <summary>
-    /// Jobs J2, J9, J10 and J12: the socket session, pushes and the version check.
+    /// The socket session, pushes and the version check.
     /// </summary>
     [Collection("stand-in")]
     public class SessionTests
@@ -57,11 +57,11 @@ namespace Tools.Union.Tests
             while (standIn.Session.Messages.TryTake(out stale))
             {
             }
-            standIn.Server.Command("consult J9推送 4");
+            standIn.Server.Command("consult 新单推送 4");
             ResponseResult consult = standIn.Session.Next();
             Assert.Equal(new object[] { 2000, "CONSULT_CREATE" }, new object[] { consult.resultCode, consult.data.notificationType });
-            Assert.Contains("J9推送", consult.data.content);
-            standIn.Server.Command("supply J9推送 4");
+            Assert.Contains("新单推送", consult.data.content);
+            standIn.Server.Command("supply 新单推送 4");
             Assert.Equal("SUPPLY_CREATE", standIn.Session.Next().data.notificationType);
             standIn.Server.Command("logout 500");
             ResponseResult logout = standIn.Session.Next();
