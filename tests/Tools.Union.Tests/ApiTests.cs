@@ -9,7 +9,7 @@ using Xunit;
 namespace Tools.Union.Tests
 {
     /// <summary>
-    /// The jobs of the list pages through ApiFactory.service, as the pages call it, against the stand-in.
+    /// The pages' jobs through ApiFactory.service, as the pages call it, against the stand-in.
     /// </summary>
     [Collection("stand-in")]
     public class ApiTests
